@@ -6,6 +6,7 @@ using System.Windows.Forms;
 using System.Reflection;
 using System.Threading;
 using System.IO;
+using System.Text.RegularExpressions;
 
 namespace Anagrams {
 	public partial class Form1 : System.Windows.Forms.Form
@@ -389,7 +390,7 @@ namespace Anagrams {
 			
 			foreach(string i in contents) {
 				tempString = i;
-				while (tempString.IndexOf("\\")>=0) tempString = tempString.Substring(tempString.IndexOf("\\") + 1);
+				while (tempString.IndexOf(Path.DirectorySeparatorChar)>=0) tempString = tempString.Substring(tempString.IndexOf(Path.DirectorySeparatorChar) + 1);
 				temp = new MenuItem();
 				temp.Text = tempString.Substring(0, tempString.Length-4);
 				temp.Click += new EventHandler(this.menuSkin_Click);
@@ -403,6 +404,59 @@ namespace Anagrams {
 
 		private void changeStatus(Object[] args) {
 			label2.Text = (string) args[0];
+		}
+
+		// The worker: finds every dictionary word that can be spelled from the word's letters.
+		private void getWord() {
+			controlInvoker.Invoke(new MethodCallInvoker(threadStart));
+			controlInvoker.Invoke(new MethodCallInvoker(changeStatus), "Searching...");
+			string tempPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetModules()[0].FullyQualifiedName);
+			// Only lowercase words that wordLengthPoints can score are kept.
+			ArrayList words = new ArrayList();
+			StreamReader reader = new StreamReader(tempPath + Path.DirectorySeparatorChar + "words.txt");
+			string temp;
+			while((temp = reader.ReadLine()) != null ) {
+				if (temp.Length < wordLengthPoints.Length && Regex.IsMatch(temp, "^[a-z]+$")) {
+					words.Add(temp);
+				}
+			}
+			reader.Close();
+			string word = label1.Text;
+			if (word == "") {
+				word = (string) words[new Random().Next(words.Count)];
+				controlInvoker.Invoke(new MethodCallInvoker(changeWord), word);
+			}
+			controlInvoker.Invoke(new MethodCallInvoker(progressBarInit), words.Count);
+			for (int i = 0; i < words.Count; i++) {
+				// Each letter of the word may be used once.
+				string candidate = (string) words[i];
+				string letters = word;
+				int j = 0;
+				while (j < candidate.Length && letters.IndexOf(candidate[j]) >= 0) {
+					letters = letters.Remove(letters.IndexOf(candidate[j]), 1);
+					j++;
+				}
+				if (j == candidate.Length) {
+					controlInvoker.Invoke(delegate(object[] o) { anagrams.Add(o[0]); }, candidate);
+				}
+				if ((i + 1) % 1000 == 0) {
+					controlInvoker.Invoke(new MethodCallInvoker(progressBarUpdate), 1000);
+				}
+			}
+			time = new TimeSpan(0, 3, 0);
+			controlInvoker.Invoke(new MethodCallInvoker(progressBarEnd));
+		}
+
+		// Shows and runs the clock only in a timed game with words left and no search running.
+		private void updateTimedGame() {
+			if (timedGame.Checked && !threadActive && anagrams.Count > 0) {
+				timeDisplay.Text = time.Minutes.ToString("0#") + ":" + time.Seconds.ToString("0#");
+				timeDisplay.Visible = true;
+				timer1.Enabled = true;
+			} else {
+				timer1.Enabled = false;
+				timeDisplay.Visible = false;
+			}
 		}
 
 		private void checkWord() {
@@ -523,7 +577,7 @@ namespace Anagrams {
 		private void loadFile(string skinName) {
 			keys = new ArrayList();
 			string tempPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetModules()[0].FullyQualifiedName);
-			tempPath = tempPath + "\\";
+			tempPath = tempPath + Path.DirectorySeparatorChar;
 			// Skin lines are "value,c,x,y,r" or "value,r,a,b,c,d" for keypad buttons; lines
 			// starting with "%" place a control instead.
 			StreamReader reader = new StreamReader(tempPath + skinName + ".skn");
@@ -673,7 +727,7 @@ namespace Anagrams {
 			string tempPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetModules()[0].FullyQualifiedName);
 			// Settings are rewritten in full each time as "key,value" lines read back by
 			// readSettings.
-			StreamWriter settings = new StreamWriter(tempPath + "\\settings.txt", false);
+			StreamWriter settings = new StreamWriter(tempPath + Path.DirectorySeparatorChar + "settings.txt", false);
 			foreach (MenuItem i in menuChooseSkin.MenuItems) {
 				if (i.Checked) {
 					settings.WriteLine("skin," + i.Text);
@@ -748,8 +802,8 @@ namespace Anagrams {
 			level = 1;
 			menuLevel1.Checked = true;
 			string tempPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetModules()[0].FullyQualifiedName);
-			if (File.Exists(tempPath + "\\settings.txt")) {
-				StreamReader reader = new StreamReader(tempPath + "\\settings.txt");
+			if (File.Exists(tempPath + Path.DirectorySeparatorChar + "settings.txt")) {
+				StreamReader reader = new StreamReader(tempPath + Path.DirectorySeparatorChar + "settings.txt");
 				string temp;
 				while((temp = reader.ReadLine()) != null ) {
 					string[] parts = temp.Split(new Char[] {','});
