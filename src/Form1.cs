@@ -355,13 +355,16 @@ namespace Anagrams {
 			// The target is the level's share of all words the worker found, truncated: 25 words
 			// at level 3 gives (int)(25 * 0.3) = 7.
 			remainingCount = (int) ( (numCorrect + anagrams.Count) * (float) (level * 0.1));
+			// A target of at least 1 keeps later comparisons in checkWord from treating the game
+			// as already won.
+			if (remainingCount == 0) {
+				remainingCount++;
+			}
 			progressBar1.Visible = false;
 			label2.Text = numCorrect.ToString() + " of " + remainingCount.ToString()
 				+ " (" +(numCorrect+anagrams.Count).ToString() +") found";
 			threadActive = false;
 			updateTimedGame();
-			// This check runs before the zero case below is raised to 1, so a target of 0 reveals
-			// the answers at once.
 			if (numCorrect >= remainingCount) {
 				revealAnswers();
 			}
@@ -369,11 +372,6 @@ namespace Anagrams {
 			// with an empty word.
 			if (numCorrect + anagrams.Count == 0) {
 				newGame("");
-			}
-			// A target of at least 1 keeps later comparisons in checkWord from treating the game
-			// as already won.
-			if (remainingCount == 0) {
-				remainingCount++;
 			}
 		}
 

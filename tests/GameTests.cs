@@ -155,6 +155,17 @@ namespace Anagrams.Tests
 		}
 
 		[Fact]
+		public void aTargetBelowOneWordStillNeedsAWord() {
+			play("cat");
+			Assert.Equal("0 of 1 (8) found", text("label2"));
+			Assert.Equal("", text("textBox2"));
+			Assert.Equal(8, anagrams().Count);
+			enter("act");
+			Assert.EndsWith("Points: 3", text("textBox2"));
+			Assert.Empty(anagrams());
+		}
+
+		[Fact]
 		public void timedGameCountsDownAndRevealsAtZero() {
 			start();
 			click("timedGame");
