@@ -607,12 +607,8 @@ namespace Anagrams {
 						// Only a line with exactly ten fields carries font name, size, style
 						// letters and foreground and background colours in hex.
 						if (parts.Length == 10) {
-							if (parts[8] != "%default%") fg = Color.FromArgb(Convert.ToInt32(parts[8], 16));
-							if (parts[9] != "%default%") bg = Color.FromArgb(Convert.ToInt32(parts[9], 16));
-							// Parsing "000000" yields a colour with zero alpha, so this exact text
-							// is mapped to opaque black instead.
-							if (parts[8] == "000000") fg = Color.Black;
-							if (parts[9] == "000000") bg = Color.Black;
+							if (parts[8] != "%default%") fg = Color.FromArgb(Convert.ToInt32("ff" + parts[8], 16));
+							if (parts[9] != "%default%") bg = Color.FromArgb(Convert.ToInt32("ff" + parts[9], 16));
 							if (parts[5] != "%default%") tempFont = new Font(parts[5], 8.0F, FontStyle.Regular);
 							if (parts[6] != "%default%") tempFont = new Font(tempFont.Name, (float) int.Parse(parts[6]), FontStyle.Regular);
 							if (parts[7] != "%default%") {

@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Drawing;
 using System.IO;
 using System.Reflection;
 using System.Threading;
@@ -18,6 +19,7 @@ namespace Anagrams.Tests
 		const int GloatWords = 26;
 
 		Form1 form;
+		static string folder = AppDomain.CurrentDomain.BaseDirectory;
 
 		object field(string name) {
 			return typeof(Form1).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
@@ -69,7 +71,8 @@ namespace Anagrams.Tests
 		public void Dispose() {
 			awaitSearch();
 			form.Dispose();
-			File.Delete(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "settings.txt"));
+			File.Delete(Path.Combine(folder, "settings.txt"));
+			File.Delete(Path.Combine(folder, "colour.skn"));
 		}
 
 		[Fact]
@@ -211,6 +214,76 @@ namespace Anagrams.Tests
 			form.Close();
 			Assert.False(form.IsDisposed);
 			Assert.True(form.Visible);
+		}
+
+		[Fact]
+		public void chooseSkinPlacesAndColoursTheControls() {
+			File.WriteAllText(Path.Combine(folder, "colour.skn"), File.ReadAllText(Path.Combine(folder, "default.skn"))
+				.Replace("%output%,128,56,226,150", "%output%,136,72,224,192,Courier,10,bi,0000ff,ffff00"));
+			start();
+			Menu.MenuItemCollection skins = ((MenuItem) field("menuChooseSkin")).MenuItems;
+			Assert.Equal(2, skins.Count);
+			MenuItem colour = skins[0].Text == "colour" ? skins[0] : skins[1];
+			colour.PerformClick();
+			Assert.True(colour.Checked);
+			Assert.False((colour == skins[0] ? skins[1] : skins[0]).Checked);
+			TextBox output = (TextBox) field("textBox2");
+			Assert.Equal(new Rectangle(136, 72, 88, 120), output.Bounds);
+			Assert.Equal(10, output.Font.Size);
+			Assert.Equal(FontStyle.Bold | FontStyle.Italic, output.Font.Style);
+			Assert.Equal(Color.Blue.ToArgb(), output.ForeColor.ToArgb());
+			Assert.Equal(Color.Yellow.ToArgb(), output.BackColor.ToArgb());
+		}
+
+		[Fact]
+		public void keypadEditsTheEntryBox() {
+			start();
+			TextBox entry = (TextBox) field("textBox1");
+			entry.Text = "gat";
+			entry.Select(1, 0);
+			press(30, 40);
+			Assert.Equal("glat", entry.Text);
+			press(160, 80);
+			Assert.Equal("gat", entry.Text);
+			entry.Select(0, 0);
+			press(160, 80);
+			Assert.Equal("gat", entry.Text);
+			press(140, 80);
+			Assert.Equal("gat ", entry.Text);
+		}
+
+		[Fact]
+		public void settingsAreSavedOnCloseAndReadAtStart() {
+			start();
+			click("menuLevel3");
+			click("timedGame");
+			form.Close();
+			start();
+			Assert.True(((MenuItem) field("menuLevel3")).Checked);
+			Assert.False(((MenuItem) field("menuLevel1")).Checked);
+			Assert.Equal(3, field("level"));
+			Assert.True(((MenuItem) field("timedGame")).Checked);
+			Assert.True(((MenuItem) field("menuChooseSkin")).MenuItems[0].Checked);
+			form.Dispose();
+			File.Delete(Path.Combine(folder, "settings.txt"));
+			start();
+			Assert.True(((MenuItem) field("menuLevel1")).Checked);
+			Assert.Equal(1, field("level"));
+			Assert.False(((MenuItem) field("timedGame")).Checked);
+			Assert.True(((MenuItem) field("menuChooseSkin")).MenuItems[0].Checked);
+		}
+	}
+
+	public class KeyTests
+	{
+		[Fact]
+		public void keysTakeClicksOnTheirEdge() {
+			ButtonMapping round = new CircularButtonMapping(10, 10, 5, "o");
+			Assert.True(round.contains(13, 14));
+			Assert.False(round.contains(14, 14));
+			ButtonMapping square = new RectangularButtonMapping(0, 0, 21, 31, "a");
+			Assert.True(square.contains(21, 31));
+			Assert.False(square.contains(22, 31));
 		}
 	}
 }
