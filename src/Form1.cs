@@ -660,7 +660,9 @@ namespace Anagrams {
 							case "%image%" :
 								pictureBox1.Location = pos;
 								pictureBox1.Size = s;
+								Image oldImage = pictureBox1.Image;
 								pictureBox1.Image = new Bitmap(tempPath + parts[5]);
+								if (oldImage != null) oldImage.Dispose();
 								pictureBox1.SendToBack();
 							break;
 							case "%status%" :
@@ -777,6 +779,9 @@ namespace Anagrams {
 				// Recomputes the target with the new level and calls checkWord so a target already
 				// reached reveals the answers.
 				remainingCount = (int) ( (numCorrect + anagrams.Count) * (float) (level * 0.1));
+				if (remainingCount == 0) {
+					remainingCount++;
+				}
 				checkWord();
 			}
 		}

@@ -81,6 +81,7 @@ namespace Anagrams
 			set
 			{
 				fontName = value;
+				labelFont = new Font(value, labelFont.Size, labelFont.Style);
 			}
 		}
 
@@ -93,6 +94,7 @@ namespace Anagrams
 			set
 			{
 				fontSize = value;
+				labelFont = new Font(labelFont.Name, value, labelFont.Style);
 			}
 		}
 
@@ -105,6 +107,7 @@ namespace Anagrams
 			set
 			{
 				fontStyle = value;
+				labelFont = new Font(labelFont.Name, labelFont.Size, value);
 			}
 		}
 
@@ -131,35 +134,45 @@ namespace Anagrams
 			Font f = new Font(labelFont.Name,labelFont.Size,labelFont.Style); 
 			
 			// The whole client area is filled here because OnPaintBackground does nothing.
-			g.FillRegion(new SolidBrush(backgroundColor),
-				new Region(this.ClientRectangle));
+			SolidBrush b = new SolidBrush(backgroundColor);
+			Region r = new Region(this.ClientRectangle);
+			g.FillRegion(b, r);
 
 			// Width - 1 and Height - 1 keep the right and bottom edges of the pen inside the
 			// control.
 			if(BorderStyle == BorderStyle.FixedSingle)
 				g.DrawRectangle(p, 0, 0, this.Width - 1, this.Height - 1);
 			else if(BorderStyle == BorderStyle.Fixed3D)
-				g.DrawRectangle(p, this.ClientRectangle);
+				g.DrawRectangle(p, 0, 0, this.Width - 1, this.Height - 1);
 
 			SizeF stringSize = g.MeasureString(Text, f);
 
+			// The text is centred vertically for every alignment; only its horizontal part counts.
 			switch(textAlignment)
 			{
 				case ContentAlignment.TopCenter:
+				case ContentAlignment.MiddleCenter:
+				case ContentAlignment.BottomCenter:
 					g.DrawString(this.Text, f, s, (this.Width - stringSize.Width)/2, (this.Height - stringSize.Height)/2);
 					break;
 				case ContentAlignment.TopLeft:
+				case ContentAlignment.MiddleLeft:
+				case ContentAlignment.BottomLeft:
 					// A 2 pixel inset from the left edge; TopRight uses the same inset on the
 					// right.
 					g.DrawString(this.Text, f, s, 2, (this.Height - stringSize.Height)/2); 
 					break;
 				case ContentAlignment.TopRight:
+				case ContentAlignment.MiddleRight:
+				case ContentAlignment.BottomRight:
 					g.DrawString(this.Text, f, s, this.Width - stringSize.Width - 2, (this.Height - stringSize.Height)/2);
 					break;
 			}
 			p.Dispose();
 			s.Dispose();
 			f.Dispose();
+			b.Dispose();
+			r.Dispose();
 			
 			// Raised after the label's own drawing, so handlers paint on top of it.
 			if(labelPaint != null)

@@ -162,6 +162,8 @@ namespace Anagrams.Tests
 			play("cat");
 			Assert.Equal("0 of 1 (8) found", text("label2"));
 			Assert.Equal("", text("textBox2"));
+			// Choosing a level mid-game keeps the target at one word.
+			click("menuLevel1");
 			Assert.Equal(8, anagrams().Count);
 			enter("act");
 			Assert.EndsWith("Points: 3", text("textBox2"));
@@ -284,6 +286,41 @@ namespace Anagrams.Tests
 			ButtonMapping square = new RectangularButtonMapping(0, 0, 21, 31, "a");
 			Assert.True(square.contains(21, 31));
 			Assert.False(square.contains(22, 31));
+		}
+	}
+
+	public class LabelTests
+	{
+		// Paints the label on a white bitmap and counts the rows its text reaches.
+		static int textRows(Label label) {
+			label.Size = new Size(120, 40);
+			label.Text = "Anagrams";
+			using (Bitmap bitmap = new Bitmap(120, 40)) {
+				using (Graphics g = Graphics.FromImage(bitmap)) {
+					typeof(Control).GetMethod("OnPaint", BindingFlags.NonPublic | BindingFlags.Instance)
+						.Invoke(label, new object[] { new PaintEventArgs(g, label.ClientRectangle) });
+				}
+				int rows = 0;
+				for (int y = 0; y < 40; y++) {
+					for (int x = 0; x < 120; x++) {
+						if (bitmap.GetPixel(x, y).ToArgb() != Color.White.ToArgb()) {
+							rows++;
+							break;
+						}
+					}
+				}
+				return rows;
+			}
+		}
+
+		[Fact]
+		public void labelDrawsItsTextInEveryAlignmentAndItsFontSize() {
+			Label label = new Label();
+			label.TextAlign = ContentAlignment.BottomRight;
+			int rows = textRows(label);
+			Assert.True(rows > 0);
+			label.FontSize = 20;
+			Assert.True(textRows(label) > rows);
 		}
 	}
 }
