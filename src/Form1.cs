@@ -381,8 +381,8 @@ namespace Anagrams {
 		}
 
 		private void readSkins() {
-			string tempPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetModules()[0].FullyQualifiedName);
-			string[] contents = Directory.GetFiles(tempPath, "*.skn");
+			string programFolder = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetModules()[0].FullyQualifiedName);
+			string[] contents = Directory.GetFiles(programFolder, "*.skn");
 			string tempString;
 			MenuItem temp;
 			
@@ -408,10 +408,10 @@ namespace Anagrams {
 		private void getWord() {
 			controlInvoker.Invoke(new MethodCallInvoker(threadStart));
 			controlInvoker.Invoke(new MethodCallInvoker(changeStatus), "Searching...");
-			string tempPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetModules()[0].FullyQualifiedName);
+			string programFolder = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetModules()[0].FullyQualifiedName);
 			// Only lowercase words that wordLengthPoints can score are kept.
 			ArrayList words = new ArrayList();
-			StreamReader reader = new StreamReader(tempPath + Path.DirectorySeparatorChar + "words.txt");
+			StreamReader reader = new StreamReader(programFolder + Path.DirectorySeparatorChar + "words.txt");
 			string temp;
 			while((temp = reader.ReadLine()) != null ) {
 				if (temp.Length < wordLengthPoints.Length && Regex.IsMatch(temp, "^[a-z]+$")) {
@@ -574,11 +574,11 @@ namespace Anagrams {
 
 		private void loadFile(string skinName) {
 			keys = new ArrayList();
-			string tempPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetModules()[0].FullyQualifiedName);
-			tempPath = tempPath + Path.DirectorySeparatorChar;
+			string programFolder = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetModules()[0].FullyQualifiedName);
+			programFolder = programFolder + Path.DirectorySeparatorChar;
 			// Skin lines are "value,c,x,y,r" or "value,r,a,b,c,d" for keypad buttons; lines
 			// starting with "%" place a control instead.
-			StreamReader reader = new StreamReader(tempPath + skinName + ".skn");
+			StreamReader reader = new StreamReader(programFolder + skinName + ".skn");
 			string temp;
 			while((temp = reader.ReadLine()) != null ) {
 				if (temp != "") {
@@ -661,7 +661,7 @@ namespace Anagrams {
 								pictureBox1.Location = pos;
 								pictureBox1.Size = s;
 								Image oldImage = pictureBox1.Image;
-								pictureBox1.Image = new Bitmap(tempPath + parts[5]);
+								pictureBox1.Image = new Bitmap(programFolder + parts[5]);
 								if (oldImage != null) oldImage.Dispose();
 								pictureBox1.SendToBack();
 							break;
@@ -720,10 +720,10 @@ namespace Anagrams {
 				e.Cancel = true;
 				MessageBox.Show("Thread Still Active.  Try again when finished.");
 			}
-			string tempPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetModules()[0].FullyQualifiedName);
+			string programFolder = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetModules()[0].FullyQualifiedName);
 			// Settings are rewritten in full each time as "key,value" lines read back by
 			// readSettings.
-			StreamWriter settings = new StreamWriter(tempPath + Path.DirectorySeparatorChar + "settings.txt", false);
+			StreamWriter settings = new StreamWriter(programFolder + Path.DirectorySeparatorChar + "settings.txt", false);
 			foreach (MenuItem i in menuChooseSkin.MenuItems) {
 				if (i.Checked) {
 					settings.WriteLine("skin," + i.Text);
@@ -800,9 +800,9 @@ namespace Anagrams {
 			// Level 1 is the default and is kept when the file has no level line.
 			level = 1;
 			menuLevel1.Checked = true;
-			string tempPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetModules()[0].FullyQualifiedName);
-			if (File.Exists(tempPath + Path.DirectorySeparatorChar + "settings.txt")) {
-				StreamReader reader = new StreamReader(tempPath + Path.DirectorySeparatorChar + "settings.txt");
+			string programFolder = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetModules()[0].FullyQualifiedName);
+			if (File.Exists(programFolder + Path.DirectorySeparatorChar + "settings.txt")) {
+				StreamReader reader = new StreamReader(programFolder + Path.DirectorySeparatorChar + "settings.txt");
 				string temp;
 				while((temp = reader.ReadLine()) != null ) {
 					string[] parts = temp.Split(new Char[] {','});
