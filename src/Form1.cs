@@ -383,16 +383,16 @@ namespace Anagrams {
 		private void readSkins() {
 			string programFolder = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetModules()[0].FullyQualifiedName);
 			string[] contents = Directory.GetFiles(programFolder, "*.skn");
-			string tempString;
-			MenuItem temp;
+			string fileName;
+			MenuItem item;
 			
 			foreach(string i in contents) {
-				tempString = i;
-				while (tempString.IndexOf(Path.DirectorySeparatorChar)>=0) tempString = tempString.Substring(tempString.IndexOf(Path.DirectorySeparatorChar) + 1);
-				temp = new MenuItem();
-				temp.Text = tempString.Substring(0, tempString.Length-4);
-				temp.Click += new EventHandler(this.menuSkin_Click);
-				menuChooseSkin.MenuItems.Add(temp);
+				fileName = i;
+				while (fileName.IndexOf(Path.DirectorySeparatorChar)>=0) fileName = fileName.Substring(fileName.IndexOf(Path.DirectorySeparatorChar) + 1);
+				item = new MenuItem();
+				item.Text = fileName.Substring(0, fileName.Length-4);
+				item.Click += new EventHandler(this.menuSkin_Click);
+				menuChooseSkin.MenuItems.Add(item);
 			}
 		}
 
@@ -412,10 +412,10 @@ namespace Anagrams {
 			// Only lowercase words that wordLengthPoints can score are kept.
 			ArrayList words = new ArrayList();
 			StreamReader reader = new StreamReader(programFolder + Path.DirectorySeparatorChar + "words.txt");
-			string temp;
-			while((temp = reader.ReadLine()) != null ) {
-				if (temp.Length < wordLengthPoints.Length && Regex.IsMatch(temp, "^[a-z]+$")) {
-					words.Add(temp);
+			string line;
+			while((line = reader.ReadLine()) != null ) {
+				if (line.Length < wordLengthPoints.Length && Regex.IsMatch(line, "^[a-z]+$")) {
+					words.Add(line);
 				}
 			}
 			reader.Close();
@@ -458,7 +458,7 @@ namespace Anagrams {
 		}
 
 		private void checkWord() {
-			string temp = textBox1.Text;
+			string word = textBox1.Text;
 			// The entry box is cleared before any check so even a rejected word is wiped.
 			textBox1.Text = "";
 			// While no words are loaded and no worker is running, input is ignored.
@@ -470,15 +470,15 @@ namespace Anagrams {
 			}
 			// Matching is exact and case-sensitive; the word is removed once found so typing it
 			// again scores nothing.
-			if (anagrams.Contains(temp)) {
+			if (anagrams.Contains(word)) {
 				textBox2.SelectionStart = textBox2.Text.Length;
 				textBox2.SelectionLength = 0;
-				textBox2.SelectedText = temp + "\r\n";
+				textBox2.SelectedText = word + "\r\n";
 				textBox2.SelectionStart = textBox2.Text.Length;
 				textBox2.ScrollToCaret();
-				anagrams.Remove(temp);
+				anagrams.Remove(word);
 				numCorrect = numCorrect + 1;
-				int tempScore = wordLengthPoints[temp.Length];
+				int tempScore = wordLengthPoints[word.Length];
 				score = score + tempScore;
 				label2.Text = numCorrect.ToString() + " of " + remainingCount.ToString()
 					+ " (" +(numCorrect+anagrams.Count).ToString() +") - Score: " + score.ToString()
@@ -579,10 +579,10 @@ namespace Anagrams {
 			// Skin lines are "value,c,x,y,r" or "value,r,a,b,c,d" for keypad buttons; lines
 			// starting with "%" place a control instead.
 			StreamReader reader = new StreamReader(programFolder + skinName + ".skn");
-			string temp;
-			while((temp = reader.ReadLine()) != null ) {
-				if (temp != "") {
-					string[] parts = temp.Split(new Char[] {','});
+			string line;
+			while((line = reader.ReadLine()) != null ) {
+				if (line != "") {
+					string[] parts = line.Split(new Char[] {','});
 					if (!parts[0].StartsWith("%")) {
 						if (parts[1].Equals("c")) {
 							keys.Add(new CircularButtonMapping(
@@ -803,9 +803,9 @@ namespace Anagrams {
 			string programFolder = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetModules()[0].FullyQualifiedName);
 			if (File.Exists(programFolder + Path.DirectorySeparatorChar + "settings.txt")) {
 				StreamReader reader = new StreamReader(programFolder + Path.DirectorySeparatorChar + "settings.txt");
-				string temp;
-				while((temp = reader.ReadLine()) != null ) {
-					string[] parts = temp.Split(new Char[] {','});
+				string line;
+				while((line = reader.ReadLine()) != null ) {
+					string[] parts = line.Split(new Char[] {','});
 					switch(parts[0]) {
 						case "skin" :
 							foreach (MenuItem i in menuChooseSkin.MenuItems) {
