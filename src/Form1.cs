@@ -15,7 +15,7 @@ namespace Anagrams {
 		private Label label1;
 		private Label timeDisplay;
 		private int level;
-		private int remainingCount;
+		private int targetCount;
 		private TimeSpan time;
 		private ArrayList anagrams;
 		private bool threadActive;
@@ -354,18 +354,18 @@ namespace Anagrams {
 		private void progressBarEnd(Object[] args) {
 			// The target is the level's share of all words the worker found, truncated: 25 words
 			// at level 3 gives (int)(25 * 0.3) = 7.
-			remainingCount = (int) ( (numCorrect + anagrams.Count) * (float) (level * 0.1));
+			targetCount = (int) ( (numCorrect + anagrams.Count) * (float) (level * 0.1));
 			// A target of at least 1 keeps later comparisons in checkWord from treating the game
 			// as already won.
-			if (remainingCount == 0) {
-				remainingCount++;
+			if (targetCount == 0) {
+				targetCount++;
 			}
 			progressBar1.Visible = false;
-			label2.Text = numCorrect.ToString() + " of " + remainingCount.ToString()
+			label2.Text = numCorrect.ToString() + " of " + targetCount.ToString()
 				+ " (" +(numCorrect+anagrams.Count).ToString() +") found";
 			threadActive = false;
 			updateTimedGame();
-			if (numCorrect >= remainingCount) {
+			if (numCorrect >= targetCount) {
 				revealAnswers();
 			}
 			// No words at all means the chosen word has no anagrams, so another game is started
@@ -465,7 +465,7 @@ namespace Anagrams {
 			if (numCorrect + anagrams.Count == 0 && !threadActive) {
 				return;
 			}
-			if (numCorrect >= remainingCount && !threadActive) {
+			if (numCorrect >= targetCount && !threadActive) {
 				revealAnswers();
 			}
 			// Matching is exact and case-sensitive; the word is removed once found so typing it
@@ -480,14 +480,14 @@ namespace Anagrams {
 				numCorrect = numCorrect + 1;
 				int tempScore = wordLengthPoints[word.Length];
 				score = score + tempScore;
-				label2.Text = numCorrect.ToString() + " of " + remainingCount.ToString()
+				label2.Text = numCorrect.ToString() + " of " + targetCount.ToString()
 					+ " (" +(numCorrect+anagrams.Count).ToString() +") - Score: " + score.ToString()
 					+ " (" + tempScore + ")";
-				if (numCorrect >= remainingCount && !threadActive) {
+				if (numCorrect >= targetCount && !threadActive) {
 					revealAnswers();
 				}
 			} else {
-				label2.Text = numCorrect.ToString() + " of " + remainingCount.ToString()
+				label2.Text = numCorrect.ToString() + " of " + targetCount.ToString()
 					+ " (" +(numCorrect+anagrams.Count).ToString() +") - Score: " + score.ToString();
 			}
 		}
@@ -778,9 +778,9 @@ namespace Anagrams {
 			if (!timedGame.Checked) {
 				// Recomputes the target with the new level and calls checkWord so a target already
 				// reached reveals the answers.
-				remainingCount = (int) ( (numCorrect + anagrams.Count) * (float) (level * 0.1));
-				if (remainingCount == 0) {
-					remainingCount++;
+				targetCount = (int) ( (numCorrect + anagrams.Count) * (float) (level * 0.1));
+				if (targetCount == 0) {
+					targetCount++;
 				}
 				checkWord();
 			}
