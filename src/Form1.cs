@@ -610,7 +610,7 @@ namespace Anagrams {
 							if (parts[8] != "%default%") fg = Color.FromArgb(Convert.ToInt32("ff" + parts[8], 16));
 							if (parts[9] != "%default%") bg = Color.FromArgb(Convert.ToInt32("ff" + parts[9], 16));
 							if (parts[5] != "%default%") tempFont = new Font(parts[5], 8.0F, FontStyle.Regular);
-							if (parts[6] != "%default%") tempFont = new Font(tempFont.Name, (float) int.Parse(parts[6]), FontStyle.Regular);
+							if (parts[6] != "%default%") tempFont = new Font(tempFont.Name, int.Parse(parts[6]), FontStyle.Regular);
 							if (parts[7] != "%default%") {
 								// Style letters combine, so "bi" gives a bold italic font.
 								if (parts[7].IndexOf("b") >= 0) tempFont = new Font(tempFont.Name, tempFont.Size, tempFont.Style | FontStyle.Bold);
