@@ -158,8 +158,8 @@ namespace Anagrams
 				case ContentAlignment.TopLeft:
 				case ContentAlignment.MiddleLeft:
 				case ContentAlignment.BottomLeft:
-					// A 2 pixel inset from the left edge; TopRight uses the same inset on the
-					// right.
+					// A 2 pixel inset from the left edge; the right alignments use the same inset on
+					// the right.
 					g.DrawString(this.Text, f, s, 2, (this.Height - stringSize.Height)/2); 
 					break;
 				case ContentAlignment.TopRight:
